@@ -17,6 +17,7 @@ namespace GALDARA.MSTS.FCalc.Tests
 			"\ttype ( Engine )\r\n" +
 			"\tSize ( 3.1m 4.6m 18.1m )\r\n" +
 			"\tMass ( 113.4t )\r\n" +
+			"\t_Lights ( 1 Light ( \"Head\" ) )\r\n" +
 			"\tCoupling (\r\n\t\tType ( Automatic )\r\n\t\tSpring ( Stiffness ( 1e6N/m 5e6N/m ) )\r\n\t)\r\n" +
 			"\tNumWheels ( 4 )\r\n" +
 			"\tFriction ( 1N/m/s -0.1 1mph 1N/m/s 1.8 5.1N/rad/s 1 -1mph 0 1 )\r\n" +
@@ -56,6 +57,7 @@ namespace GALDARA.MSTS.FCalc.Tests
 			Assert.Equal("5e6N/m", ((Token)((Token)coupling["Spring"])["Stiffness"])[1].ToString());
 			Assert.Equal("65mph", ((SingleToken)engine["MaxVelocity"])[0].ToString());
 			Assert.Equal("A four axle diesel (road) locomotive.", ((Token)engine["Description"])[0].ToString());
+			Assert.Equal("1 Light ( Head )", ((Value)wagon["_Lights"]).Val);
 			Assert.Null(wagon["_FCalc"]);
 			Assert.Null(engine["Lights"]);
 		}

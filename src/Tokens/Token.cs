@@ -103,14 +103,18 @@ namespace GALDARA.MSTS.Tokens
 		}
 
 		/// <summary>
-		/// Reads the words and strings up to the closing parenthesis as one text.
+		/// Reads everything up to the matching closing parenthesis as one text, so that a token
+		/// commented out with '_' keeps its contents.
 		/// </summary>
 		private static string ReadText(Lexer lexer)
 		{
 			string text = null;
-			for ( string lexeme = lexer.Next(); lexeme != ")"; lexeme = lexer.Next() ) {
+			int depth = 0;
+			for ( string lexeme = lexer.Next(); depth > 0 || lexeme != ")"; lexeme = lexer.Next() ) {
 				if ( lexeme == "(" )
-					throw new FormatException("Unexpected '(' in a comment");
+					depth++;
+				else if ( lexeme == ")" )
+					depth--;
 				text = (text == null ? "" : text + " ") + Lexer.Unquote(lexeme);
 			}
 			return (text == null ? "" : text);
