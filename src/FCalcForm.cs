@@ -1029,12 +1029,13 @@ namespace GALDARA.MSTS.FCalc
 		}
 
 		/// <summary>
-		/// Editing a coefficient clears both result lines until Recalc runs again.
+		/// Editing a coefficient clears both result lines and disables Save until Recalc runs again.
 		/// </summary>
 		private void DavisChanged(object sender, EventArgs e)
 		{
 			FrictionValues.Text = "";
 			DaviesValues.Text = "";
+			menuSave.Enabled = false;
 		}
 
 		private void MenuOpenClick(object sender, EventArgs e)
@@ -1048,8 +1049,8 @@ namespace GALDARA.MSTS.FCalc
 		private void MenuSaveClick(object sender, EventArgs e)
 		{
 			saveFileDialog.FileName = fileName;
-			// Uses the name of the file last opened. menuSave stays disabled until OpenFile
-			// succeeds, so fileName is set whenever this runs.
+			// Uses the name of the file last opened. menuSave is enabled only by a fit made while
+			// a file is open, so fileName is set and c1..e2 belong to the inputs whenever this runs.
 			string extension = fileName.Substring(fileName.LastIndexOf('.')+1).ToLower();
 			saveFileDialog.DefaultExt = extension;
 			if ( extension == "eng" )
@@ -1366,6 +1367,7 @@ namespace GALDARA.MSTS.FCalc
 				Optimize ( A, B, C, v2_min, v2_max, speed_range );
 
 				ProgressBar.Visible = false;
+				menuSave.Enabled = ( tokenFile != null );
 			}
 			catch (FormatException) {
 				FrictionValues.Text = "Only numbers please in the Davis coefficients!";
@@ -1626,7 +1628,8 @@ namespace GALDARA.MSTS.FCalc
 					if ( !speedInMph )
 						Speed.Value /= 1.609344m;
 				}
-				menuSave.Enabled = true;
+				// The file has no fit yet: Save waits for Calculate or Recalc.
+				menuSave.Enabled = false;
 			}
 			catch {
 				MessageBox.Show("Could not open the file, please check it for errors!", "Open ENG/WAG file", MessageBoxButtons.OK, MessageBoxIcon.Error);

@@ -212,7 +212,14 @@ namespace GALDARA.MSTS.FCalc.Tests
 			Assert.Equal("80 30 4 12 15 1.5", String.Format(CultureInfo.InvariantCulture, "{0} {1} {2} {3} {4} {5}",
 				Number("Speed"), Number("Weight"), Number("Axles"), Number("Area"), Number("Length"), Number("Drag")));
 			Assert.True(Checked("FrictionBearing"));
-			Assert.True(form.Menu.MenuItems[0].MenuItems[1].Enabled);
+
+			// Save writes only a fit of the inputs shown
+			MenuItem save = form.Menu.MenuItems[0].MenuItems[1];
+			Assert.False(save.Enabled);
+			Click("Calculate");
+			Assert.True(save.Enabled);
+			((NumericUpDown)Find("Speed")).Value = 90;
+			Assert.False(save.Enabled);
 		}
 
 		[Fact]
