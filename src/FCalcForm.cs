@@ -1363,9 +1363,11 @@ namespace GALDARA.MSTS.FCalc
 
 				ProgressBar.Value = 0;
 				ProgressBar.Visible = true;
+				Enabled = false;
 
 				Optimize ( A, B, C, v2_min, v2_max, speed_range );
 
+				Enabled = true;
 				ProgressBar.Visible = false;
 				menuSave.Enabled = ( tokenFile != null );
 			}
@@ -1397,7 +1399,7 @@ namespace GALDARA.MSTS.FCalc
 			// Optimize for equal energy
 			while ( rms_best != 0 && c <= 2.0 ) {
 				// The bar just cycles to show activity. DoEvents keeps the window painting during
-				// the long loops, so user input can also be handled in the middle of a fit.
+				// the long loops; RecalcClick disables the window meanwhile, so no input changes a fit.
 				ProgressBar.Value = ++ProgressBar.Value % ProgressBar.Maximum;
 				Application.DoEvents();
 
