@@ -1555,7 +1555,7 @@ namespace GALDARA.MSTS.FCalc
 		{
 			try {
 				this.fileName = fileName;
-				tokenFile = (GALDARA.MSTS.Tokens.D.File)GALDARA.MSTS.Tokens.TokenFile.ReadFile(fileName);
+				tokenFile = (GALDARA.MSTS.Tokens.D.File)TokenFile.ReadFile(fileName);
 				Wagon wagon = (Wagon)tokenFile["Wagon"];
 				Engine engine = (Engine)tokenFile["Engine"];
 
@@ -1587,19 +1587,19 @@ namespace GALDARA.MSTS.FCalc
 						this.Type.SelectedIndex = FREIGHT;
 				}
 				GALDARA.MSTS.Tokens.D.File_.Wagon_.Size size = (GALDARA.MSTS.Tokens.D.File_.Wagon_.Size)wagon["Size"];
-				Area.Value = (decimal)ToDecimal(size["width"].ToString()) * (decimal)ToDecimal(size["height"].ToString());
-				Length.Value = (decimal)ToDecimal(size["length"].ToString());
+				Area.Value = ToDecimal(size["width"].ToString()) * ToDecimal(size["height"].ToString());
+				Length.Value = ToDecimal(size["length"].ToString());
 				SingleToken mass = (SingleToken)wagon["Mass"];
-				DriverWeight.Value = Weight.Value = ToDecimal((string)mass[0].ToString());
+				DriverWeight.Value = Weight.Value = ToDecimal(mass[0].ToString());
 				SingleToken numWheels = (SingleToken)wagon["NumWheels"];
-				Axles.Value = (decimal)ToDecimal((string)numWheels[0].ToString());
+				Axles.Value = ToDecimal(numWheels[0].ToString());
 
 				// Override with the values stored in the _FCalc comment of the ENG/WAG file
-				GALDARA.MSTS.Tokens.CommentToken FCalc = (GALDARA.MSTS.Tokens.CommentToken)wagon["_FCalc"];
+				CommentToken FCalc = (CommentToken)wagon["_FCalc"];
 				if ( FCalc != null ) {
 					// The comment starts with the speed, so ToDecimal reads its leading number.
 					// "cd:" is looked up as text after Trim and ToLower.
-					string comment = ((GALDARA.MSTS.Tokens.Value)FCalc).Val.ToString().Trim().ToLower();
+					string comment = FCalc.Val.Trim().ToLower();
 					Speed.Value = ToDecimal(comment);
 					speedInMph = 0 < comment.IndexOf( "mph" );
 					if ( speedInMph && menuMetric.Checked )
