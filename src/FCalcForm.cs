@@ -52,7 +52,7 @@ namespace GALDARA.MSTS.FCalc
 		private Label label11;
 		private Label labelDrag;
 		private System.Windows.Forms.NumericUpDown DriverWeight;
-		private TextBox DaviesValues;
+		private TextBox DavisValues;
 		private System.Windows.Forms.RadioButton LowTorqueBearing;
 		private MenuItem menuCopy;
 		private OpenFileDialog openFileDialog;
@@ -236,7 +236,7 @@ namespace GALDARA.MSTS.FCalc
 			this.label12 = new System.Windows.Forms.Label();
 			this.C = new System.Windows.Forms.TextBox();
 			this.Recalc = new System.Windows.Forms.Button();
-			this.DaviesValues = new System.Windows.Forms.TextBox();
+			this.DavisValues = new System.Windows.Forms.TextBox();
 			this.LengthPanel = new System.Windows.Forms.Panel();
 			this.labelLength = new System.Windows.Forms.Label();
 			this.Length = new System.Windows.Forms.NumericUpDown();
@@ -789,15 +789,15 @@ namespace GALDARA.MSTS.FCalc
 			this.Recalc.Text = "&Recalc";
 			this.Recalc.Click += new System.EventHandler(this.RecalcClick);
 			// 
-			// DaviesValues
+			// DavisValues
 			// 
-			this.DaviesValues.Location = new System.Drawing.Point(9, 300);
-			this.DaviesValues.Name = "DaviesValues";
-			this.DaviesValues.ReadOnly = true;
-			this.DaviesValues.Size = new System.Drawing.Size(376, 20);
-			this.DaviesValues.TabIndex = 48;
-			this.DaviesValues.TabStop = false;
-			this.DaviesValues.Text = "";
+			this.DavisValues.Location = new System.Drawing.Point(9, 300);
+			this.DavisValues.Name = "DavisValues";
+			this.DavisValues.ReadOnly = true;
+			this.DavisValues.Size = new System.Drawing.Size(376, 20);
+			this.DavisValues.TabIndex = 48;
+			this.DavisValues.TabStop = false;
+			this.DavisValues.Text = "";
 			// 
 			// LengthPanel
 			// 
@@ -871,7 +871,7 @@ namespace GALDARA.MSTS.FCalc
 			this.AutoScaleBaseSize = new System.Drawing.Size(5, 13);
 			this.ClientSize = new System.Drawing.Size(394, 327);
 			this.Controls.AddRange(new System.Windows.Forms.Control[] {
-																		  this.DaviesValues,
+																		  this.DavisValues,
 																		  this.LengthPanel,
 																		  this.Calculate,
 																		  this.C,
@@ -1034,7 +1034,7 @@ namespace GALDARA.MSTS.FCalc
 		private void DavisChanged(object sender, EventArgs e)
 		{
 			FrictionValues.Text = "";
-			DaviesValues.Text = "";
+			DavisValues.Text = "";
 			menuSave.Enabled = false;
 		}
 
@@ -1080,12 +1080,12 @@ namespace GALDARA.MSTS.FCalc
 
 				// The settings comment is created once, just before Friction, and reused on later
 				// saves. OpenFile reads it back to restore speed, bearings and Cd.
-				CommentToken Friction = (CommentToken)wagon["_FCalc"];
-				if ( Friction == null ) {
-					Friction = (CommentToken)wagon.LoadToken("_FCalc");
-					wagon.Insert(wagon.IndexOf(friction), Friction );
+				CommentToken FCalc = (CommentToken)wagon["_FCalc"];
+				if ( FCalc == null ) {
+					FCalc = (CommentToken)wagon.LoadToken("_FCalc");
+					wagon.Insert(wagon.IndexOf(friction), FCalc );
 				}
-				((Value)Friction).Val = comment;
+				((Value)FCalc).Val = comment;
 
 				tokenFile.WriteFile( saveFileDialog.FileName );
 
@@ -1203,18 +1203,18 @@ namespace GALDARA.MSTS.FCalc
 						C = 0.57501 * Drag * Area;
 						break;
 					case STEAMENGINE:
-						double temp = 0;
+						double driverFactor = 0;
 						if ( Subtype.SelectedIndex == 0 )
-							temp = 98.0667;
+							driverFactor = 98.0667;
 						else if ( Subtype.SelectedIndex == 1 )
-							temp = 78.4534;
+							driverFactor = 78.4534;
 						else
-							temp = 49.0333;
+							driverFactor = 49.0333;
 						if ( LowTorqueBearing.Checked ) {
-							A = 6.3743 * Weight + 102.309 * Axles + temp * DriverWeight;
+							A = 6.3743 * Weight + 102.309 * Axles + driverFactor * DriverWeight;
 							B = 0.21937 * Weight;
 						} else {
-							A = 6.3743 * Weight + 128.988 * Axles + temp * DriverWeight;;
+							A = 6.3743 * Weight + 128.988 * Axles + driverFactor * DriverWeight;;
 							B = 0.32905 * Weight;
 						}
 						C = 0.57501 * Drag * Area;
@@ -1394,7 +1394,7 @@ namespace GALDARA.MSTS.FCalc
 			// that starts at 2 mph, 0.894 m/s.
 			double cspeed = 0.44704*Math.Ceiling(v2);
 			double rms_best = 1e+9;
-			double Et_tsp = 0;
+			double davis_speed = 0;
 
 			// Optimize for equal energy
 			while ( rms_best != 0 && c <= 2.0 ) {
@@ -1437,7 +1437,7 @@ namespace GALDARA.MSTS.FCalc
 					this.c1 = c1;
 					this.c2 = c2;
 					this.e2 = c;
-					Et_tsp = sspeed;
+					davis_speed = sspeed;
 				}
 
 				if ( rms <= 50 )
@@ -1490,7 +1490,7 @@ namespace GALDARA.MSTS.FCalc
 							this.c1 = c1;
 							this.c2 = c2;
 							this.e2 = c;
-							Et_tsp = sspeed;
+							davis_speed = sspeed;
 						}
 
 						if ( rms < rms_best3 )
@@ -1542,12 +1542,12 @@ namespace GALDARA.MSTS.FCalc
 			// same order and with the same units.
 			FrictionValues.Text = String.Format(CultureInfo.InvariantCulture, "{0:0.0}N/m/s    {1:0.00}    {2:0.0}mph    {3:0.000}N/m/s    {4:0.000}", this.c1, this.e1, this.v2, this.c2, this.e2);
 			if ( menuUS.Checked ) {
-				Et_tsp = Et_tsp/0.44704;
-				DaviesValues.Text = String.Format("Davis speed: {0:0}mph,  RMS Error: {1:0.00}N,  Max Error: {2:0.00}N @ {3:0}mph", Et_tsp, rms2, max_error, max_speed);
+				davis_speed = davis_speed/0.44704;
+				DavisValues.Text = String.Format("Davis speed: {0:0}mph,  RMS Error: {1:0.00}N,  Max Error: {2:0.00}N @ {3:0}mph", davis_speed, rms2, max_error, max_speed);
 			} else {
-				Et_tsp = 3.6*Et_tsp;
+				davis_speed = 3.6*davis_speed;
 				max_speed = 1.609344*max_speed;
-				DaviesValues.Text = String.Format("Davis speed: {0:0}km/h,  RMS Error: {1:0.00}N,  Max Error: {2:0.00}N @ {3:0}km/h", Et_tsp, rms2, max_error, max_speed);
+				DavisValues.Text = String.Format("Davis speed: {0:0}km/h,  RMS Error: {1:0.00}N,  Max Error: {2:0.00}N @ {3:0}km/h", davis_speed, rms2, max_error, max_speed);
 			}
 		}
 

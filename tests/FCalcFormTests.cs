@@ -76,7 +76,7 @@ namespace GALDARA.MSTS.FCalc.Tests
 			Assert.Equal((0.57501*1*10).ToString("0.000000"), Text("C"));
 			// c1 is A for roller bearings, e1 is -0.1
 			Assert.StartsWith("834.7N/m/s    -0.10    ", Text("FrictionValues"));
-			Assert.Matches(@"^Davis speed: \d+km/h,  RMS Error: [\d.]+N,  Max Error: [\d.]+N @ \d+km/h$", Text("DaviesValues"));
+			Assert.Matches(@"^Davis speed: \d+km/h,  RMS Error: [\d.]+N,  Max Error: [\d.]+N @ \d+km/h$", Text("DavisValues"));
 		}
 
 		[Fact]
@@ -108,7 +108,7 @@ namespace GALDARA.MSTS.FCalc.Tests
 			// Short tons and ft² go in; A is shown in lbf, C in lbf per mph²
 			Assert.Equal(((6.3743*0.907185*50 + 128.988*4) / 4.448222).ToString("0.00"), Text("A"));
 			Assert.Equal((0.57501*0.09290304*10 / 22.258386).ToString("0.000000"), Text("C"));
-			Assert.Contains("mph,  RMS Error:", Text("DaviesValues"));
+			Assert.Contains("mph,  RMS Error:", Text("DavisValues"));
 
 			Menu(0, 4);
 			Assert.Equal("km/h", Text("SpeedUnits"));
@@ -175,7 +175,7 @@ namespace GALDARA.MSTS.FCalc.Tests
 			Click("Recalc");
 			Assert.StartsWith("1000.0N/m/s    -0.10    ", Text("FrictionValues"));
 			// The fitted line stays within 1 % of the Davis force at top speed (5136 N)
-			string rms = Regex.Match(Text("DaviesValues"), @"RMS Error: ([\d.]+)N").Groups[1].Value;
+			string rms = Regex.Match(Text("DavisValues"), @"RMS Error: ([\d.]+)N").Groups[1].Value;
 			Assert.InRange(double.Parse(rms), 0, 51.4);
 
 			Find("C").Text = "five";
