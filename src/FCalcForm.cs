@@ -158,7 +158,6 @@ namespace GALDARA.MSTS.FCalc
 				menuHelp.MenuItems.Add( menuText.Index, newMenu );
 			}
 
-			dirInfo = new DirectoryInfo( Application.StartupPath );
 			FileInfo[] xlsFiles = dirInfo.GetFiles("*.xls");
 			foreach (FileInfo fileInfo in xlsFiles) {
 				MenuItem newMenu = menuXls.CloneMenu();
@@ -963,7 +962,7 @@ namespace GALDARA.MSTS.FCalc
 					break;
 				case PASSENGER:
 					Subtype.Visible = false;
-					Drag.Enabled = false;;
+					Drag.Enabled = false;
 					break;
 				case FREIGHT:
 					Subtype.Items.AddRange( new String[] {"Standard", "Empty hopper", "Autorack", "TOFC", "Spine car", "Double stack"});
@@ -1085,7 +1084,7 @@ namespace GALDARA.MSTS.FCalc
 					FCalc = (CommentToken)wagon.LoadToken("_FCalc");
 					wagon.Insert(wagon.IndexOf(friction), FCalc );
 				}
-				((Value)FCalc).Val = comment;
+				FCalc.Val = comment;
 
 				tokenFile.WriteFile( saveFileDialog.FileName );
 
@@ -1214,7 +1213,7 @@ namespace GALDARA.MSTS.FCalc
 							A = 6.3743 * Weight + 102.309 * Axles + driverFactor * DriverWeight;
 							B = 0.21937 * Weight;
 						} else {
-							A = 6.3743 * Weight + 128.988 * Axles + driverFactor * DriverWeight;;
+							A = 6.3743 * Weight + 128.988 * Axles + driverFactor * DriverWeight;
 							B = 0.32905 * Weight;
 						}
 						C = 0.57501 * Drag * Area;
